@@ -64,6 +64,25 @@ namespace TalriNixSDK.Tests
 			EngineLoop.Frame();
 		}
 
+		/// <summary>Android: CoreCmp starts the native SDK, then the game registers the SDK's callbacks.</summary>
+		protected void StartAndroid(string locales = "")
+		{
+			Application.platform = RuntimePlatform.Android;
+			sdk = new GameObject("TalriNixSDK");
+			sdk.AddComponent<CoreCmp>().locales = locales;
+			EngineLoop.Frame();
+			ProfileManager.registerCallbacks();
+		}
+
+		/// <summary>Sets a property of the native SDK, as the game does.</summary>
+		protected static void SetProperty(string key, string value)
+		{
+			IntPtr k = TalriNix.SDK.Tools.Convert.StringToPtr(key), v = TalriNix.SDK.Tools.Convert.StringToPtr(value);
+			Natives.stringsSetProperty(k, v);
+			System.Runtime.InteropServices.Marshal.FreeHGlobal(k);
+			System.Runtime.InteropServices.Marshal.FreeHGlobal(v);
+		}
+
 		/// <summary>Runs frames in real time until <paramref name="done"/>, for at most ten seconds.</summary>
 		protected static void RunUntil(Func<bool> done)
 		{
