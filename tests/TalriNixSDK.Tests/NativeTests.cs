@@ -164,10 +164,10 @@ namespace TalriNixSDK.Tests
 			baners.GetBanner(BanersCmp.BanersType.TalrinixADFullScreen).Hide();
 			Assert.False(Natives.serverADGetBannerVisible(ServerAD.BannerType.BANNER_TYPE_FULLSCREEN));
 
+			Assert.True(ServerArticles.isSupported());
 			int? articles = null;
 			ServerArticles.init(0, (channel, quantity) => articles = quantity);
 			Assert.Equal(0, articles);
-			Assert.True(ServerArticles.isSupported());
 			Assert.Equal(0, ServerArticles.getQuantity(true));
 			ServerArticles.showButton(10, 10, ServerArticles.Anchor.TOP | ServerArticles.Anchor.LEFT);
 			ServerArticles.Show();
