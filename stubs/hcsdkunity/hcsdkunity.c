@@ -628,14 +628,13 @@ EXPORT void nativeRestoreTransactions(int show_window) { logf_("restore transact
 
 EXPORT int nativeGetProductIndexBySKU(const char *sku)
 {
-	for (int i = 0, n = product_count(); sku && i < n; i++) {
-		char *known = product_sku(i);
-		int same = !strcmp(known, sku);
-		free(known);
-		if (same)
-			return i;
-	}
-	return -1;
+	char **skus;
+	int n = split(prop("PRODUCTS"), ",", &skus), index = -1;
+	for (int i = 0; sku && i < n && index < 0; i++)
+		if (!strcmp(skus[i], sku))
+			index = i;
+	free_split(skus, n);
+	return index;
 }
 
 EXPORT void *nativeGetSKUByProductIndex(int index)
@@ -753,20 +752,16 @@ EXPORT void nativeSocialNetworkGetData(int n, const char **keys, int key_count, 
 		cb(count ? out_keys : NULL, count ? values : NULL, count ? lengths : NULL, count);
 }
 
-EXPORT int nativeProfileIsExternalNetworkURLAvailable(int n)
+/* the address of external network n: its SSURL<n> property */
+static const char *network_url(int n)
 {
 	char buf[32];
 	snprintf(buf, sizeof(buf), "SSURL%d", n);
-	return prop(buf) != NULL;
+	return prop(buf);
 }
 
-EXPORT void nativeProfileOpenExternalNetworkURL(int n)
-{
-	char buf[32];
-	snprintf(buf, sizeof(buf), "SSURL%d", n);
-	logf_("open URL %s", prop(buf) ? prop(buf) : "(none)");
-}
-
+EXPORT int nativeProfileIsExternalNetworkURLAvailable(int n) { return network_url(n) != NULL; }
+EXPORT void nativeProfileOpenExternalNetworkURL(int n) { logf_("open URL %s", network_url(n) ? network_url(n) : "(none)"); }
 EXPORT int nativeProfileIsMoreGamesSupported(void) { return prop("MOREGAMES_URL") != NULL; }
 EXPORT void nativeProfileOpenMoreGamesURL(void) { logf_("open URL %s", prop("MOREGAMES_URL") ? prop("MOREGAMES_URL") : "(none)"); }
 

@@ -56,21 +56,18 @@ namespace TalriNixSDK.Tests
 		}
 
 		/// <summary>The game's scene object with CoreCmp, started by the engine loop on <paramref name="platform"/>.</summary>
-		protected void Start(RuntimePlatform platform)
+		protected void Start(RuntimePlatform platform, string locales = "")
 		{
 			Application.platform = platform;
 			sdk = new GameObject("TalriNixSDK");
-			sdk.AddComponent<CoreCmp>();
+			sdk.AddComponent<CoreCmp>().locales = locales;
 			EngineLoop.Frame();
 		}
 
 		/// <summary>Android: CoreCmp starts the native SDK, then the game registers the SDK's callbacks.</summary>
 		protected void StartAndroid(string locales = "")
 		{
-			Application.platform = RuntimePlatform.Android;
-			sdk = new GameObject("TalriNixSDK");
-			sdk.AddComponent<CoreCmp>().locales = locales;
-			EngineLoop.Frame();
+			Start(RuntimePlatform.Android, locales);
 			ProfileManager.registerCallbacks();
 		}
 
