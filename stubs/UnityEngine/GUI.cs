@@ -170,4 +170,13 @@ namespace UnityEngine
 			Draw(position, image, null, false);
 		}
 	}
+
+	/// <summary>The GUI event that OnGUI runs for: the stand-in runs OnGUI once a frame, as the repaint.</summary>
+	public class Event
+	{
+		public static Event current = new Event();
+		public EventType type = EventType.Repaint;
+	}
+
+	public enum EventType { Repaint }
 }

@@ -121,7 +121,7 @@ namespace TalriNixSDK.Tests
 		public void AServiceErrorOrAnEmptyAnswerLeavesNoBanner()
 		{
 			string folder = Directory.CreateTempSubdirectory().FullName;
-			File.WriteAllText(Path.Combine(folder, "get_slideshow.xml"), "");
+			File.WriteAllText(Path.Combine(folder, "get_full_banner.xml"), "<slideshow width=\"400\" height=\"300\"/>");
 			Serve(folder);
 			Start(RuntimePlatform.LinuxPlayer);
 			BanersCmp baners = sdk.AddComponent<BanersCmp>();
@@ -132,7 +132,8 @@ namespace TalriNixSDK.Tests
 			}
 			Directory.Delete(folder, true);
 			Assert.Null(baners.UnitySmallBanner);
-			Assert.Null(baners.UnityFullBanner);
+			Assert.Empty(baners.UnityFullBanner.NeedBanners);
+			Assert.False(baners.GetBanner(BanersCmp.BanersType.TalrinixADFullScreen).IsEnabled());
 			IBaners small = baners.GetBanner(BanersCmp.BanersType.TalrinixADSmall);
 			small.Show();
 			EngineLoop.Frame();

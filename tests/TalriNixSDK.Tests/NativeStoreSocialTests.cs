@@ -62,6 +62,7 @@ namespace TalriNixSDK.Tests
 			SetProperty("SN_FRIEND_NAMES", "Bob;Eve");
 			SetProperty("SN_FRIEND_IDS", "b1;e2");
 			SetProperty("SN_FRIEND_SCORES", "10;20");
+			SetProperty("SN_FRIEND_AVATARS", "b.png");
 			SetProperty("MOREGAMES_URL", "http://games.example/");
 			List<string> results = new List<string>();
 			PM.registerLoginCallback((result, network) => results.Add("in " + result + " " + network));
@@ -84,7 +85,7 @@ namespace TalriNixSDK.Tests
 			Assert.Equal(new[] { "publish 2", "in 0 0", "publish 0", "out 0 0" }, results);
 			Assert.Empty(lists[0]);
 			Assert.Equal(("Anna", "local"), (lists[1][0].name, lists[1][0].id));
-			Assert.Equal(new[] { "Bob/b1/10/", "Eve/e2/20/" }, lists[2].Select(f => f.name + "/" + f.id + "/" + f.scores + "/" + f.avatarUrl));
+			Assert.Equal(new[] { "Bob/b1/10/b.png", "Eve/e2/20/" }, lists[2].Select(f => f.name + "/" + f.id + "/" + f.scores + "/" + f.avatarUrl));
 
 			Dictionary<string, byte[]> data = null;
 			PM.registerGetDataCallback(d => data = d);

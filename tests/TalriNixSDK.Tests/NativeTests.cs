@@ -92,6 +92,16 @@ namespace TalriNixSDK.Tests
 			ProfileManager.deleteServerSave();
 			ProfileManager.loadFromServer();
 			Assert.Equal(3, compared.Count);
+			ProfileManager.registerSynchCompareCallback(null);
+			ProfileManager.saveToServer();
+			ProfileManager.loadFromServer();
+			Assert.Equal(3, compared.Count);
+
+			TalriNix.SDK.Tools.Utils.IntPtrWriter writer = new TalriNix.SDK.Tools.Utils.IntPtrWriter();
+			writer.allocate(16);
+			writer.writeString("ab");
+			Assert.Equal(new byte[] { (byte)'a', (byte)'b' }, new TalriNix.SDK.Tools.Utils.IntPtrReader(writer.ptr()).readInt8Array());
+			writer.release();
 		}
 
 		[Fact]

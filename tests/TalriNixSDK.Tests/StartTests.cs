@@ -20,6 +20,8 @@ namespace TalriNixSDK.Tests
 			Assert.Equal("77", Properties.Get("GAME_ID", "0"));
 			Assert.Equal("http://social.example/page", Properties.Get("SSURL1", null));
 			Assert.Equal("none", Properties.Get("PORT_ID", "none"));
+			Natives.SetPermanentProperty("best", "1200", false);
+			Assert.Null(Natives.GetPermanentProperty("best"));
 		}
 
 		[Fact]
