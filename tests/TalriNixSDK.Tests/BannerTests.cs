@@ -125,11 +125,7 @@ namespace TalriNixSDK.Tests
 			Serve(folder);
 			Start(RuntimePlatform.LinuxPlayer);
 			BanersCmp baners = sdk.AddComponent<BanersCmp>();
-			for(int i = 0; i < 100; i++)
-			{
-				EngineLoop.Frame();
-				System.Threading.Thread.Sleep(10);
-			}
+			RunUntil(() => baners.UnityFullBanner != null);
 			Directory.Delete(folder, true);
 			Assert.Null(baners.UnitySmallBanner);
 			Assert.Empty(baners.UnityFullBanner.NeedBanners);
