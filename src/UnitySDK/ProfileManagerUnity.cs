@@ -13,7 +13,7 @@ namespace TalriNix.SDK.UnitySDK
 	{
 		public static CoreCmp CoreCmpMain = null;
 		public static ProfileManager.RegisterProductsInfoLoadedDelegate ProductInfoCb = null;
-		internal static ProfileManager.PurchaseStateInternalDelegate PurchaseStateChanedCb = null;
+		internal static ProfileManager.PurchaseStateInternalDelegate PurchaseStateChangedCb = null;
 		private static ProfileManagerBlackberry blackberry_ = null;
 
 		public static void Init()
